@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace OBDEZA
+{
+	public class EnumMaskAttribute : PropertyAttribute
+	{
+	}
+}
