@@ -155,14 +155,17 @@ namespace OBDEZA.MathKnight
         #endregion
 
         #region Task Conditions
+        [Task]
         public bool IsBeHit
         {
             get { return _isBeHit; }
         }
+        [Task]
         public bool IsDead
         {
             get { return _bdata.HP <= 0f; }
         }
+        [Task]
         public bool IsEscapeFail
         {
             get
