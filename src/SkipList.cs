@@ -313,7 +313,7 @@ public class SkipList<T> : OBDEZA.IRecyclable
     public class _Node : OBDEZA.IRecyclable
     {
         public T payload;
-        public _Node[] nextArr = new _Node[MAXLV];
+        public _Node[] nextArr = new _Node[MAXLV+1];
 
         public _Node( ) { }
 
