@@ -66,6 +66,7 @@ public class SOUserProfile : ScriptableObject {
 	///		 this is the place to modify something.
 	///</summary>
 	internal void OnEnableProfile () {
+		m_bValid = true;
 	}
 	
 	///<remarks>This is a callback funciton</remarks>
@@ -73,6 +74,7 @@ public class SOUserProfile : ScriptableObject {
 	///		 this is the place to modify something.
 	///</summary>
 	internal void OnDeleteProfile() {
+		Clear();
 	}
 	
 	///<remarks>This is a callback funciton</remarks>
