@@ -87,9 +87,14 @@ public class EnemyTests : EngineTest
         Assert.Equal(2, sc._aliveAgents);
         Assert.Equal(2, Alive());
 
+        int despawned = 0;
+        GlobalEventSet.Instance.SubscribeEvent("EvtDespawnEnemy", e => { ++despawned; return SubscribeSlot.RES.DONE; });
         GameObject.FindGameObjectWithTag("Enemy").GetComponent<BaseAgent>().Die();
         Assert.True(Game.RunUntil(() => sc._aliveAgents == 1, 20f));
         Assert.True(Game.RunUntil(() => Alive() == 2, 1f));
+        // the instance taken again from the pool comes back alive
+        Game.Run(1f);
+        Assert.Equal(1, despawned);
         Assert.Equal(2, sc._aliveAgents);
     }
 
