@@ -9,7 +9,7 @@ public class SubscribeSlotComparer : IComparer<SubscribeSlot>
         int lhsPriority = lhs.GetPriority(), rhsPriority = rhs.GetPriority();
         // Higher priority sorts first; Sign keeps the result to -1, 0 or 1 whatever the size of
         // the two values.
-        int ret = System.Math.Sign(rhsPriority - lhsPriority);
+        int ret = System.Math.Sign((long)rhsPriority - lhsPriority);
 
         // Equal priorities fall back to subscription order, so earlier subscribers run first.
         if ( ret == 0 )

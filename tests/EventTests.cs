@@ -64,13 +64,15 @@ public class EventTests : EngineTest
         Note(set, log, "a", 0, SubscribeSlot.RES.KILLME);
         Note(set, log, "high", 5, SubscribeSlot.RES.DONE);
         Note(set, log, "b", 0, SubscribeSlot.RES.DONE);
+        Note(set, log, "last", int.MinValue, SubscribeSlot.RES.DONE);
+        Note(set, log, "first", int.MaxValue, SubscribeSlot.RES.DONE);
         Fire(set);
-        Assert.Equal(new[] { "high", "a", "b", "low" }, log);
+        Assert.Equal(new[] { "first", "high", "a", "b", "low", "last" }, log);
 
         log.Clear();
         Note(set, log, "stop", 1, SubscribeSlot.RES.STOP);
         Fire(set);
-        Assert.Equal(new[] { "high", "stop" }, log);
+        Assert.Equal(new[] { "first", "high", "stop" }, log);
         Assert.Empty(errors);
     }
 
