@@ -164,7 +164,7 @@ public class ContainerTests : EngineTest
         var list = SkipList<int>.Acquire();
         var rnd = new System.Random(7);
         var window = new Queue<int>();
-        for (int i = 0; i < 400000 && list.Level < 16; ++i)
+        for (int i = 0; i < 2000000 && list.Level < 16; ++i)
         {
             int v = rnd.Next(1000);
             list.Add(v);
