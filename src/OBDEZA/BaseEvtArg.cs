@@ -21,4 +21,12 @@ namespace OBDEZA
             return Mem.New<T>();
         }
     }
+
+    /// <summary>
+    /// Fired to put the level back for the player; SR_TransformMover applies its ResetMode.
+    /// </summary>
+    public class EvtResetPlayer : BaseEvtArg<EvtResetPlayer>
+    {
+        public static EvtResetPlayer Acquire() { return _Acquire(); }
+    }
 }

@@ -101,7 +101,7 @@ namespace OBDEZA
                 RCall.CallMtd( m_ClassName, m_MtdName, m_ClassInstance, m_ObjValue);
                 break;
             default:
-                Dbg.CLogErr( gameObject, "SendMsgOnEvent.FireMsg: unexpected param type: {0}", m_ParamType);
+                Dbg.CLogErr( gameObject, "RCallOnEvent.FireMsg: unexpected param type: {0}", m_ParamType);
                 break;
             }
         }

@@ -117,6 +117,8 @@ namespace OBDEZA
         float       m_CurTime;
 
         XformData   m_startXformData;
+
+        SlotKeeper  m_slots = new SlotKeeper();
         #endregion private datamembers
         
         #region accessor
@@ -159,10 +161,12 @@ namespace OBDEZA
             m_Rb = GetComponent<Rigidbody>();
             Dbg.CAssert( this, !Mathf.Approximately(m_TotalTime, 0.0f), 
                             "SR_TransformMover.Start: TotalTime is 0: {0}", name );
+            m_slots.Add( "EvtResetPlayer", _OnResetPlayer );
         }
         
         void OnDestroy()
         {
+            m_slots.UnsubAll();
         }
         
         void Update()

@@ -23,7 +23,7 @@ namespace OBDEZA
 
         void OnCollisionExit(Collision c)
         {
-            Dbg.CLog(gameObject, "TriggerDetect.OnColliderEnter: enter collision: name: {0} ", c.collider.name);
+            Dbg.CLog(gameObject, "TriggerDetect.OnColliderExit: exit collision: name: {0} ", c.collider.name);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace OBDEZA
         void OnTriggerStay(Collider c)
         {
             if ( m_WantStay )
-                Dbg.CLog(gameObject, "TriggerDetect.OnTriggerStay: stay trigger: name: {0}, isTrigger: {1} ", c.name, c.GetInstanceID());
+                Dbg.CLog(gameObject, "TriggerDetect.OnTriggerStay: stay trigger: name: {0}, id: {1} ", c.name, c.GetInstanceID());
         }
 
         void OnTriggerExit(Collider c)

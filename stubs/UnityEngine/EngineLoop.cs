@@ -150,6 +150,16 @@ namespace UnityEngine
             _SendContact(b.gameObject, "OnCollisionEnter", cb);
         }
 
+        /// <summary>
+        /// OnCollisionStay to both, as each physics step sends while they touch.
+        /// </summary>
+        public static void CollideStay(Collider a, Collider b, Vector3 point)
+        {
+            if (!_Touching(a) || !_Touching(b)) return;
+            _SendContact(a.gameObject, "OnCollisionStay", new Collision(a, b, point));
+            _SendContact(b.gameObject, "OnCollisionStay", new Collision(b, a, point));
+        }
+
         public static void Separate(Collider a, Collider b)
         {
             if (!_Touching(a) || !_Touching(b)) return;
