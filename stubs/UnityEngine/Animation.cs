@@ -28,7 +28,6 @@ namespace UnityEngine
         public void SetFloat(int id, float value) { m_floats[id] = value; }
         public float GetFloat(int id) { float v; return m_floats.TryGetValue(id, out v) ? v : 0f; }
         public void SetBool(int id, bool value) { m_bools[id] = value; }
-        public bool GetBool(int id) { bool v; return m_bools.TryGetValue(id, out v) && v; }
         public void SetTrigger(int id) { m_bools[id] = true; }
         public void Play(int stateNameHash) { m_state = stateNameHash; }
 
@@ -75,7 +74,6 @@ namespace UnityEngine
 
         public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
         public float duration { get { return m_Duration; } }
-        public bool isPlaying { get { return m_playing; } }
 
         ParticleSystem[] _Systems(bool withChildren)
         {
@@ -146,7 +144,6 @@ namespace UnityEngine
     public struct NavMeshHit
     {
         public Vector3 position { get; internal set; }
-        public bool hit { get; internal set; }
     }
 
     /// <summary>
@@ -158,7 +155,7 @@ namespace UnityEngine
 
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition, hit = true };
+            hit = new NavMeshHit { position = sourcePosition };
             return true;
         }
     }

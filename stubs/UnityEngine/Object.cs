@@ -207,8 +207,6 @@ namespace UnityEngine
                 EngineLoop.Refresh(m_go);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && m_go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -216,7 +214,6 @@ namespace UnityEngine
         internal bool m_awoken, m_awaking, m_started, m_onEnabled;
 
         public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { EngineLoop.StopCoroutines(this); }
     }
 
     public class ScriptableObject : Object

@@ -113,8 +113,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
     }
 
     /// <summary>
@@ -129,14 +127,13 @@ namespace UnityEngine
             var mine = self.attachedRigidbody;
             relativeVelocity = (rigidbody != null ? rigidbody.velocity : Vector3.zero) - (mine != null ? mine.velocity : Vector3.zero);
             contacts = point.HasValue
-                ? new[] { new ContactPoint { point = point.Value, thisCollider = self, otherCollider = other } }
+                ? new[] { new ContactPoint { point = point.Value } }
                 : new ContactPoint[0];
         }
 
         public Collider collider { get; private set; }
         public Rigidbody rigidbody { get; private set; }
         public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
         public Vector3 relativeVelocity { get; private set; }
         public ContactPoint[] contacts { get; private set; }
     }

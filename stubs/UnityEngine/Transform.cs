@@ -101,7 +101,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         /// <summary>
         /// Turns about axis given in local space, as Unity's default Space.Self.
