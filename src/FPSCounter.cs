@@ -24,13 +24,13 @@ public class FPSCounter {
 	public void Update() {
 		float curTime = Time.time;
 		m_times[m_idx] = curTime;
-		// After advancing, the index points at the oldest sample. With 20 samples spanning 0.5 s
-		// the result is 40.
+		// After advancing, the index points at the oldest sample. 20 samples span 19 frame gaps,
+		// so gaps of 0.02 s give 50.
 		m_idx = (m_idx + 1) % m_TimeBufferLen;
 
 		float otherTime = m_times[m_idx];
 		// Until the buffer fills the oldest sample is -1, so early readings are too low.
-		m_fps = m_TimeBufferLen / (curTime - otherTime);
+		m_fps = (m_TimeBufferLen - 1) / (curTime - otherTime);
 	}
 
 	public float GetFPS() {

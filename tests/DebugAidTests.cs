@@ -143,7 +143,7 @@ public class DebugAidTests : EngineTest
         Frames(30);
         var label = Assert.Single(GUI.drawn);
         Assert.Equal(300f, label.rect.x);
-        // 20 samples over the 19 frames of 0.02 s between the oldest and the newest
-        Assert.Equal(20f / 0.38f, float.Parse(label.text), 1);
+        // 50 frames a second
+        Assert.Equal(50f, float.Parse(label.text), 1);
     }
 }

@@ -38,12 +38,16 @@ public class EnemyTests : EngineTest
         Game.Run(2f);
         Assert.True(Vector3.Distance(start, agent.Tr.position) > 0.5f);
 
+        // stunned for its stun time, wherever the hit finds it, then acting again
+        agent._beHitStunnedTime = 1.2f;
         agent._isBeHit = true;
+        float hitAt = Time.time;
         Assert.True(Game.RunUntil(() => !agent._isBeHit, 20f));
+        Assert.InRange(Time.time - hitAt, 1.2f, 1.3f);
         Assert.Empty(errors);
 
         agent.Die();
-        Assert.True(Game.RunUntil(() => gone != null, 20f));
+        Assert.True(Game.RunUntil(() => gone != null, 0.1f));
         Assert.Same(agent, gone);
         Assert.False(agent.gameObject.activeSelf);
         Assert.True(Logged("PlaySound: Explode"));
@@ -89,11 +93,19 @@ public class EnemyTests : EngineTest
 
         int despawned = 0;
         GlobalEventSet.Instance.SubscribeEvent("EvtDespawnEnemy", e => { ++despawned; return SubscribeSlot.RES.DONE; });
-        GameObject.FindGameObjectWithTag("Enemy").GetComponent<BaseAgent>().Die();
-        Assert.True(Game.RunUntil(() => sc._aliveAgents == 1, 20f));
+        // killed by an attack: it explodes after its stun
+        var agent = GameObject.FindGameObjectWithTag("Enemy").GetComponent<BaseAgent>();
+        agent.basicData.HP = 1f;
+        Game.Press("Attack");
+        Assert.True(Game.RunUntil(() => PlayerCtrl.instance.curState == EPlayerState.Attack, 0.1f));
+        EngineLoop.Collide(PlayerCtrl.instance.GetComponent<Collider>(), agent.GetComponent<BoxCollider>(), agent.Tr.position);
+        Assert.True(Game.RunUntil(() => sc._aliveAgents == 1, agent._beHitStunnedTime + 0.1f));
         Assert.True(Game.RunUntil(() => Alive() == 2, 1f));
-        // the instance taken again from the pool comes back alive
+        // the instance taken again from the pool comes back alive and not stunned
+        Assert.True(agent.gameObject.activeSelf);
+        Assert.False(agent._isBeHit);
         Game.Run(1f);
+        Assert.Equal(2f, agent.basicData.HP);
         Assert.Equal(1, despawned);
         Assert.Equal(2, sc._aliveAgents);
     }

@@ -180,10 +180,10 @@ public class PhysicsHelperTests : EngineTest
         rs.m_maxAngleDist = 10f;
         rs.m_extraFrictionTime = 0.05f;
         Frames(1);
-        rb.rotation = Quaternion.Euler(0f, 30f, 0f);
+        rb.rotation = Quaternion.Euler(0f, 330f, 0f);
         Frames(1);
-        // 30 degrees * spring 1 * 0.02, for one step of 0.02 s, toward the target
-        Check.Near(new Vector3(0f, -0.012f, 0f), rb.angularVelocity, 1e-4f);
+        // 30 degrees the short way * spring 1 * 0.02, for one step of 0.02 s, toward the target
+        Check.Near(new Vector3(0f, 0.012f, 0f), rb.angularVelocity, 1e-4f);
 
         rb.rotation = Quaternion.Euler(0f, 5f, 0f);
         rb.angularVelocity = new Vector3(0f, 0f, 1f);

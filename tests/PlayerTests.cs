@@ -222,12 +222,14 @@ public class PlayerTests : EngineTest
         bool? done = null;
         GlobalEventSet.Instance.SubscribeEvent("EvtCalcDone", e => { done = ((EvtCalcDone)e).success; return SubscribeSlot.RES.KILLME; });
         var prefab = Game.Loot();
+        prefab.GetComponent<LootNum>()._shrinkTime = 0.5f;
         var loot = PrefabPool.SpawnPrefab(prefab, SpawnData.Create(Vector3.one));
         Frames(5);
         Assert.True(loot.transform.rotation != Quaternion.identity);
-        Game.Run(5.5f);
-        Assert.True(loot.transform.localScale.x < 1f);
-        Game.Run(0.6f);
+        // 0.4 s into its 0.5 s shrink from 1 to 0.2
+        Game.Run(5.8f);
+        Assert.InRange(loot.transform.localScale.x, 0.3f, 0.42f);
+        Game.Run(0.2f);
         Assert.False(loot.activeSelf);
 
         loot = PrefabPool.SpawnPrefab(prefab, SpawnData.Create(Vector3.one));

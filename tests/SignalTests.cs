@@ -227,11 +227,10 @@ public class SignalTests : EngineTest
     }
 
     [Fact]
-    public void RepeaterRelaysBoolAndTickAndRigidbodyTakesPlainSignal()
+    public void RepeaterRelaysBoolAndTickAndRigidbodyTakesBoolSignal()
     {
         var p = Check.Add<Probe>("R");
         var relay = Check.Add<SS_Bool>("Relay");
-        Game.Set(relay, "m_Targets", new BaseReceiver[] { p });
         var rep = Check.Add<SR_Repeater>("Rep");
         rep.m_TargetSender = relay;
         var rb = Check.Add<Rigidbody>("Crate");
@@ -239,13 +238,13 @@ public class SignalTests : EngineTest
         var srb = rb.gameObject.AddComponent<SR_Rigidbody>();
         srb.m_IsKinematic = true;
         srb.m_AffectUseGravity = false;
+        Game.Set(relay, "m_Targets", new BaseReceiver[] { p, srb });
         Frames(1);
 
         Check.Sender(rep).SendSignal(false);
-        rep.OnSignal(relay);
-        Assert.Equal(new[] { false, true }, p.got);
-        srb.OnSignal(relay);
         Assert.True(rb.isKinematic);
         Assert.False(rb.useGravity);
+        rep.OnSignal(relay);
+        Assert.Equal(new[] { false, true }, p.got);
     }
 }

@@ -239,6 +239,12 @@ namespace OBDEZA
 
                 // Angle is in degrees, so the torque scales with degrees.
                 rotDiff.ToAngleAxis(out angle, out axis);
+                // The angle comes in 0 to 360; above 180 the short way is about the reversed axis.
+                if (angle > 180f)
+                {
+                    angle = 360f - angle;
+                    axis = -axis;
+                }
                 if (m_minAngleDist <= angle && angle <= m_maxAngleDist)
                 {
                     if (m_leftExtraFrictionTime > 0f)

@@ -21,8 +21,13 @@ namespace OBDEZA
             Dbg.Assert( m_Rb != null, "SR_Rigidbody.Start: rigidbody is null" );
         }
 
+        public override void OnSignal( bool v, BaseSignaler s )
+        {
+            OnSignal( s );
+        }
+
         /// <summary>
-        /// Only the plain signal applies these settings; each flag decides whether its property is
+        /// Any signal applies these settings; each flag decides whether its property is
         /// touched at all.
         /// </summary>
         public override void 

@@ -103,6 +103,30 @@ namespace Panda
         }
     }
 
+    sealed class While : Node
+    {
+        bool m_actionRunning;
+
+        // the condition is ticked on every tick; when it fails, the running action is stopped
+        internal override Status Tick()
+        {
+            if (children.Count < 2) return Status.Failed;
+            var c = children[0].Tick();
+            if (c != Status.Running) children[0].Reset();
+            if (c != Status.Succeeded)
+            {
+                if (c == Status.Failed) Reset();
+                return c;
+            }
+            if (!m_actionRunning) children[1].Reset();
+            var s = children[1].Tick();
+            m_actionRunning = s == Status.Running;
+            return s;
+        }
+
+        internal override void Reset() { m_actionRunning = false; base.Reset(); }
+    }
+
     sealed class TreeNode : Node
     {
         internal readonly string name;
@@ -264,6 +288,7 @@ namespace Panda
                 case "sequence": return new Sequence(Status.Failed);
                 case "fallback": return new Sequence(Status.Succeeded);
                 case "not": return new Not();
+                case "while": return new While();
                 case "Wait":
                     if (args.Count == 1 && (args[0] is double || args[0] is Integral))
                         return new WaitNode((float)_Number(args[0]));

@@ -73,7 +73,6 @@ namespace UnityEngine
         float m_startTime;
 
         public Color startColor { get { return m_StartColor; } set { m_StartColor = value; } }
-        public float duration { get { return m_Duration; } }
 
         ParticleSystem[] _Systems(bool withChildren)
         {

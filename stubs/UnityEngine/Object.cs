@@ -224,8 +224,6 @@ namespace UnityEngine
             EngineLoop.InitSerialized(so, 0);
             return so;
         }
-
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
     }
 
     [AttributeUsage(AttributeTargets.Field)]

@@ -80,7 +80,6 @@ namespace UnityEngine
 
         public bool isEmpty { get { return m_floats.Count == 0; } }
         public void SetFloat(string name, float value) { m_floats[name] = value; }
-        public float GetFloat(string name) { float v; return m_floats.TryGetValue(name, out v) ? v : 0f; }
         public void Clear() { m_floats.Clear(); }
     }
 
@@ -144,15 +143,11 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
 
-    public class Texture : Object
-    {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
-    }
+    public class Texture : Object { }
 
     public class Texture2D : Texture
     {
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public Texture2D(int width, int height) { }
     }
 
     public class TextAsset : Object

@@ -40,7 +40,7 @@ namespace OBDEZA.MathKnight
 			else if(Time.time - _spawnTime > _duration - _shrinkTime)
 			{
 				var s = _tr.localScale.x;
-				s = Mathf.MoveTowards(s, 0.2f, (_startScale - 0.2f) * Time.deltaTime);
+				s = Mathf.MoveTowards(s, 0.2f, (_startScale - 0.2f) / _shrinkTime * Time.deltaTime);
 				_tr.localScale = Vector3.one * s;
 			}
 		}
