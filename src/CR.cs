@@ -232,9 +232,9 @@ public class CRCont
                 {
                     // queue wait exec to be add
                     var waitExec = m_waitExecs[rj];
-                    // The waiter resumes on the next Execute, not this one. Its m_waitExecs entry
-                    // is never removed, so the same job cannot be awaited twice.
+                    // The waiter resumes on the next Execute, not this one.
                     m_toAddTasks.Add(waitExec);
+                    m_waitExecs.Remove(rj);
                 }
             }
         }

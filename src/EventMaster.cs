@@ -26,7 +26,7 @@ public class SubscribeSlot
     {
         DONE,       // normal suggested DONE value
         /// <summary>
-        /// The slot is removed once the current firing of the event ends.
+        /// The slot is removed once the outermost firing ends.
         /// </summary>
         KILLME,     // deal with the event and unsubscribes itself
         /// <summary>
@@ -156,9 +156,9 @@ public class EventSet
                 {
                     foreach ( var slot in kill_list )
                     {
-                        // KILLME slots leave right away once this event's loop ends, even inside a
-                        // nested firing.
-                        slot_list.Remove(slot);
+                        // KILLME slots are unsubscribed like any other, so inside a nested firing
+                        // they wait until the outermost call has finished.
+                        UnsubscribeEvent(slot);
                     }
                 }
             }

@@ -388,7 +388,7 @@ public class SkipList<T> : OBDEZA.IRecyclable
                 _Node prev = m_Prevs[lv];
                 // A null entry means nothing was linked at this level or any below it.
                 if( prev == null) {
-                    return;
+                    break;
                 }
 
                 prev.nextArr[lv] = newNode.nextArr[lv];

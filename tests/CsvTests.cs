@@ -52,6 +52,15 @@ public class CsvTests : EngineTest
         Assert.Equal(uint.MaxValue, r.GetUInt("id"));
         Assert.Equal("z", r.GetString("note"));
         Assert.False(r.NextLine());
+
+        // lines may end with a bare line feed
+        var lf = Read("id,text\n1,\"x,y\"\n2,z\n");
+        Assert.Equal(2, lf.fieldCnt);
+        Assert.True(lf.NextLine());
+        Assert.Equal("x,y", lf.GetString("text"));
+        Assert.True(lf.NextLine());
+        Assert.Equal(2, lf.GetInt("id"));
+        Assert.False(lf.NextLine());
         Assert.Empty(errors);
     }
 

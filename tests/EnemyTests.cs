@@ -13,6 +13,14 @@ public class EnemyTests : EngineTest
         void OnSpawn() { ++spawns; }
     }
 
+    // the host's trigger contacts, reported with each physics step
+    class Contacts : MonoBehaviour
+    {
+        public SpawnPoint[] points;
+        public Collider body;
+        void FixedUpdate() { foreach (var pt in points) EngineLoop.TriggerStay(pt.GetComponent<Collider>(), body); }
+    }
+
     static SpawnCtrl LoadLevel()
     {
         Game.AddScenes();
@@ -37,6 +45,18 @@ public class EnemyTests : EngineTest
         var start = agent.Tr.position;
         Game.Run(2f);
         Assert.True(Vector3.Distance(start, agent.Tr.position) > 0.5f);
+
+        // held back while its path runs on, it catches up a fifth faster than its speed
+        var rb = agent.GetComponent<Rigidbody>();
+        var nav = agent.GetComponent<NavMeshAgent>();
+        agent.basicData.BackSpeed = agent.basicData.FwdSpeed;
+        Assert.True(Game.RunUntil(() => nav.velocity != Vector3.zero && Vector3.Distance(nav.destination, rb.position) > 2f));
+        rb.isKinematic = true;
+        Frames(5);
+        rb.isKinematic = false;
+        float top = 0f;
+        Game.RunUntil(() => { top = System.Math.Max(top, new Vector3(rb.velocity.x, 0f, rb.velocity.z).magnitude); return false; }, 0.5f);
+        Assert.InRange(top, 1f, agent.basicData.FwdSpeed * 1.2f + 0.01f);
 
         // stunned for its stun time, wherever the hit finds it, then acting again
         agent._beHitStunnedTime = 1.2f;
@@ -127,6 +147,17 @@ public class EnemyTests : EngineTest
         }
         Assert.Equal(0, Alive());
         Frames(3);
+        Assert.Equal(1, Alive());
+
+        // with a physics step every other frame a point stays busy in between
+        Time.fixedDeltaTime = 0.04f;
+        var contacts = new GameObject("contacts").AddComponent<Contacts>();
+        contacts.points = points;
+        contacts.body = body;
+        Frames(4);
+        sc._maxAliveAgents = 2;
+        sc.SetTargetAgent(2);
+        Frames(10);
         Assert.Equal(1, Alive());
     }
 

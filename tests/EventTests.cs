@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using OBDEZA.MathKnight;
 using UnityEngine;
 using Xunit;
@@ -108,6 +109,16 @@ public class EventTests : EngineTest
         log.Clear();
         Fire(set);
         Assert.Equal(new[] { "first" }, log);
+
+        // a slot that kills itself in a nested firing of its event leaves after the outer one
+        var nested = new EventSet();
+        log.Clear();
+        nested.SubscribeEvent("EvtPause", e => { log.Add("a"); if (log.Count == 1) Fire(nested); return SubscribeSlot.RES.KILLME; });
+        Note(nested, log, "b", -1, SubscribeSlot.RES.DONE);
+        Fire(nested);
+        Fire(nested);
+        Assert.Equal(new[] { "a", "a", "b", "b", "b" }, log);
+        Assert.Single(errors);
     }
 
     [Fact]
@@ -155,12 +166,23 @@ public class EventTests : EngineTest
         var log = new List<string>();
         var cont = NewRunner().cont;
         var set = new EventSet();
-        cont.Start(Outer(cont, log));
+        var outer = StartOuter(cont, log);
         cont.Start(Steps(log, "e", new WaitEvt(set, "EvtPause")));
         Frames(3);
         Fire(set);
         Frames(3);
         Assert.Equal(new[] { "o0", "i0", "e0", "i2", "o3", "e5" }, log);
+        // a finished waiter is let go
+        System.GC.Collect();
+        Assert.False(outer.IsAlive);
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    System.WeakReference StartOuter(CRCont cont, List<string> log)
+    {
+        var job = Outer(cont, log);
+        cont.Start(job);
+        return new System.WeakReference(job);
     }
 
     IEnumerator Outer(CRCont cont, List<string> log)

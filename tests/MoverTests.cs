@@ -138,6 +138,9 @@ public class MoverTests : EngineTest
         var calm = Mover("Fence", 1f);
         var ghost = Check.Add<BoxCollider>("Ghost");
         stop.m_IgnoreColliders.Add(ghost);
+        stop.m_IgnoreCollideLayerMask = 1 << 9;
+        var mist = Check.Add<BoxCollider>("Mist");
+        mist.gameObject.layer = 9;
         var rock = Check.Add<BoxCollider>("Rock");
         var movers = new[] { stop, back, calm };
         foreach (var m in movers) m.gameObject.AddComponent<BoxCollider>();
@@ -147,6 +150,7 @@ public class MoverTests : EngineTest
 
         var stopCol = stop.GetComponent<Collider>();
         EngineLoop.Collide(ghost, stopCol, Vector3.zero);
+        EngineLoop.Collide(mist, stopCol, Vector3.zero);
         Assert.Equal(State.Play, stop.m_CurState);
         foreach (var m in movers) EngineLoop.Collide(rock, m.GetComponent<Collider>(), Vector3.zero);
         EngineLoop.Separate(ghost, stopCol);

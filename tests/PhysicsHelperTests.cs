@@ -213,6 +213,7 @@ public class PhysicsHelperTests : EngineTest
         var hand = new GameObject("Hand").transform;
         hand.SetParent(arm, false);
         hand.localRotation = Quaternion.Euler(0f, 0f, 45f);
+        new GameObject("Arm").transform.SetParent(root, false);   // a twin Recover cannot tell apart
         var bak = new TrDataBak();
         bak.Backup(root);
         root.position = Vector3.one;

@@ -47,7 +47,14 @@ public class PlayerTests : EngineTest
     public void InputBecomesCommandsThroughTheTree()
     {
         LoadLevel();
+        // two frames a physics step: one step's moves change velocity by one step's acceleration
+        Time.fixedDeltaTime = 0.04f;
         Input.SetAxis("Vertical", 1f);
+        Frames(4);
+        var before = m_rb.velocity;
+        Frames(2);
+        Assert.InRange((m_rb.velocity - before).magnitude, 0.3f, m_player.basicData.Acceleration * 0.04f);
+        Time.fixedDeltaTime = 0.02f;
         Game.Run(0.5f);
         Input.SetAxis("Vertical", 0f);
         Assert.True(m_rb.velocity.z > 4f && Mathf.Abs(m_rb.velocity.x) < 0.01f);
@@ -74,8 +81,15 @@ public class PlayerTests : EngineTest
         Attack();
         Input.SetAxis("Horizontal", 1f);
         Frames(3);
-        Input.SetAxis("Horizontal", 0f);
         Assert.True(m_rb.velocity.x > 0.5f);
+        // two frames a physics step: still one step's extra force
+        Time.fixedDeltaTime = 0.04f;
+        Frames(2);
+        float before = m_rb.velocity.x;
+        Frames(2);
+        Input.SetAxis("Horizontal", 0f);
+        Time.fixedDeltaTime = 0.02f;
+        Assert.InRange(m_rb.velocity.x - before, 0.1f, m_player._paramAttack.extraForce * 0.04f + 0.001f);
         Assert.True(Game.RunUntil(() => m_player.curState == EPlayerState.Normal, 3f));
 
         Game.Press("Attack");

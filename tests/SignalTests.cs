@@ -164,6 +164,11 @@ public class SignalTests : EngineTest
         Assert.True(fan.activeSelf);
         Frames(2);
         Assert.False(fan.activeSelf);
+
+        // an inactive object waits out its delay too
+        late.OnSignal(true, gen);
+        Frames(6);
+        Assert.True(fan.activeSelf);
     }
 
     [Fact]
@@ -172,6 +177,7 @@ public class SignalTests : EngineTest
         var anim = Check.Add<Animation>("Gate");
         var clip = anim.gameObject.AddComponent<SR_AnimClip>();
         clip.m_Clip = new AnimationClip { name = "Open" };
+        Check.Sender(clip).SendSignal(false);   // before its Start nothing plays to be stopped
         Check.Sender(clip).SendSignal(true);   // before its Start: the clip is added on demand
         Assert.True(anim.IsPlaying("Open"));
 

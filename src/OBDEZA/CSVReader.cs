@@ -252,7 +252,7 @@ namespace OBDEZA
 
 
             /// ------------ streamreader がutf-8 decode済みにしてくれるので、 \r\n 判定でよい.
-            // 1 line eolな文字を探す: \r\n で判定
+            // 1 line eolな文字を探す: \r\n, or a bare \n, で判定
 
             const string eol = "\r\n";
 
@@ -260,12 +260,18 @@ namespace OBDEZA
             {
                 // Each character read is appended before it is compared, so a '\r' not followed by
                 // '\n' is kept; only a full "\r\n" pair is removed once the second character
-                // matches.
+                // matches. A bare '\n' ends the line as well, for files saved with LF line ends.
                 for (int i = 0; i < eol.Length; i++)
                 {
                     char c = (char) ( m_sr.Read() );
                     m_bld.Append(c);
 
+                    if (c == '\n' && i == 0)
+                    {
+                        m_bld.Remove(m_bld.Length - 1, 1);
+                        bFound = true;
+                        break;
+                    }
                     if (c != eol[i])
                     {
                         break;
@@ -337,7 +343,7 @@ namespace OBDEZA
                 case ParserState.Quoted1:
                     {
                         // A '\n' inside quotes ends parsing because _GetLine has already split at
-                        // "\r\n", so quoted fields cannot span physical lines.
+                        // "\r\n" or "\n", so quoted fields cannot span physical lines.
                         if (c == END_CHAR)
                         {
                             Dbg.LogWarn("CSVReader._ParseLine: malformatted lineA: {0}", line);

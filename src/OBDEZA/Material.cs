@@ -61,7 +61,7 @@ public class MaterialComp {
 			if( len == compareeLen )
 				return selfName == compareeName;
 			else if( len + POSTFIX_LEN == compareeLen ) 
-				return compareeName.StartsWith( selfName );
+				return compareeName == selfName + POSTFIX;
 			else
 				return false;
 		default:

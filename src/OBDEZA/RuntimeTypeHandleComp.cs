@@ -25,8 +25,7 @@ namespace OBDEZA
 
         public override bool Equals(System.RuntimeTypeHandle x, System.RuntimeTypeHandle y)
         {
-            // Handles are treated as equal whenever their hash codes match.
-            return x.GetHashCode() == y.GetHashCode();
+            return x.Equals(y);
         }
         public override int GetHashCode(System.RuntimeTypeHandle obj)
         {

@@ -28,7 +28,8 @@ namespace OBDEZA
             }
             else
             {
-                base.StartCoroutine( _Job_DelayExecute() );
+                // An inactive object cannot run coroutines, so the signaler waits for it.
+                ( gameObject.activeInHierarchy ? (MonoBehaviour)this : s ).StartCoroutine( _Job_DelayExecute() );
             }
         }
 

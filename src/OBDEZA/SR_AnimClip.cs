@@ -26,7 +26,8 @@ namespace OBDEZA
             }
             else
             {
-                if( m_Anim.IsPlaying(m_Clip.name) )
+                // Before Start nothing plays, so there is nothing to stop.
+                if( m_Anim != null && m_Anim.IsPlaying(m_Clip.name) )
                 {
                     m_Anim.Stop( m_Clip.name );
                 }

@@ -337,8 +337,7 @@ namespace OBDEZA
 
             // check if the other Collider is excluded.
             Collider other = c.collider;
-            // The layer mask is not consulted here; only the listed colliders are excluded.
-            if( m_IgnoreColliders.Contains(other) )
+            if( (m_IgnoreCollideLayerMask & (1 << other.gameObject.layer)) != 0 || m_IgnoreColliders.Contains(other) )
             {
                 return false;
             }

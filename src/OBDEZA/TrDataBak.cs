@@ -21,8 +21,10 @@ public class TrDataBak {
 			
 			XformData data = new XformData();
 			data.CopyFrom( curTr );
+			// Siblings of one name share a path; only the one Find returns on Recover is kept.
 			// Add throws on a path already stored, so Clear before backing up again.
-			m_trs.Add( curTrPathName, data );
+			if( rootTr.Find( curTrPathName ) == curTr )
+				m_trs.Add( curTrPathName, data );
 		}
 	}
 

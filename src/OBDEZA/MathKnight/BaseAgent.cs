@@ -325,9 +325,9 @@ namespace OBDEZA.MathKnight
                 _nav.speed = isMoveFwd ? _bdata.FwdSpeed : _bdata.BackSpeed;
 
                 // When the body lags behind nextPosition by more than kExtraSpdLen, speed is
-                // raised by _extraSpdPerc times the base speed. With speed 3 and 20, that gives 3
-                // + 60 = 63, and the acceleration clamp below limits how fast it is reached.
-                var spd = _nav.speed + (navDir.magnitude > kExtraSpdLen ? _extraSpdPerc * _nav.speed : 0f);
+                // raised by _extraSpdPerc percent of the base speed. With speed 3 and 20, that gives
+                // 3 + 0.6 = 3.6, and the acceleration clamp below limits how fast it is reached.
+                var spd = _nav.speed + (navDir.magnitude > kExtraSpdLen ? _extraSpdPerc * 0.01f * _nav.speed : 0f);
                 Vector3 rbCurVelo = _rb.velocity;
                 rbCurVelo.y = 0;
 

@@ -124,7 +124,7 @@ namespace OBDEZA.MathKnight
 			}
 
 			// check pause
-			if (Input.GetButton("Cancel"))
+			if (Input.GetButtonDown("Cancel"))
 			{
 				Pause();
 			}
@@ -473,6 +473,10 @@ namespace OBDEZA.MathKnight
 					Dbg.LogWarn("Stale cmd: Frame: {0}, type: {1}", Time.frameCount, cmd.cmdType);
 					continue;
 				}
+				// a held direction queues a move or extra force each frame; only the last of each
+				// runs in a physics step, as each would add its full change again
+				if ((cmd.cmdType == ECmd.Move || cmd.cmdType == ECmd.ExtraForce) && _cmds.FindLastIndex(x => x.cmdType == cmd.cmdType) != i)
+					continue;
 
 				_ExecuteCmd(cmd);
 			}
@@ -583,7 +587,7 @@ namespace OBDEZA.MathKnight
 			_rb.AddForce(_paramEvade.evadeForce * relDir3, ForceMode.Impulse);
 
 			// play sound
-			MasterAudio.PlaySound(BTN_Attack);
+			MasterAudio.PlaySound(BTN_Evade);
 
 			SwitchState(EPlayerState.Evade);
 		}

@@ -16,9 +16,9 @@ namespace OBDEZA.MathKnight
 
         /// <summary>
         /// Busy flags are double-buffered: trigger callbacks fill the back flag during physics, and
-        /// Update swaps it in, so IsBusy reflects the last physics step.
+        /// FixedUpdate swaps it in before the next step, so IsBusy reflects the last physics step.
         /// </summary>
-        private void Update()
+        private void FixedUpdate()
         {
             _isBusy = _isBusyBack;
             _isBusyBack = false;
