@@ -154,8 +154,8 @@ namespace OBDEZA
                 Vector3 applied = (m_rb.velocity - m_other.velocity) * (-m_friction * Time.fixedDeltaTime);
                 m_rb.AddForce(applied);
 
-                Vector3 toruqApplied = m_rb.angularVelocity * (-m_angularFriction * Time.fixedDeltaTime);
-                m_rb.AddTorque(toruqApplied);
+                Vector3 torqueApplied = m_rb.angularVelocity * (-m_angularFriction * Time.fixedDeltaTime);
+                m_rb.AddTorque(torqueApplied);
             }
 
             #endregion
@@ -231,9 +231,9 @@ namespace OBDEZA
                 // A local target is combined with the parent's world rotation so it can be
                 // compared with the rigidbody's world rotation. With no parent, local equals
                 // world.
-                Quaternion parentRot = m_isWorld || null == m_tr.parent ? m_targetRotation : m_tr.parent.rotation * m_targetRotation;
+                Quaternion targetRot = m_isWorld || null == m_tr.parent ? m_targetRotation : m_tr.parent.rotation * m_targetRotation;
                 // This is the rotation that takes the current rotation to the target.
-                Quaternion rotDiff = parentRot * Quaternion.Inverse(rot);
+                Quaternion rotDiff = targetRot * Quaternion.Inverse(rot);
                 float angle;
                 Vector3 axis;
 

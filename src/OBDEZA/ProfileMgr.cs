@@ -203,20 +203,20 @@ public class ProfileMgr : NonBehaviourSingleton<ProfileMgr> {
 	}
 	
 	private void _CheckProfileVersion() {
-		bool bNeedsDIrtyCheck = true;
+		bool bNeedsDirtyCheck = true;
 		
 		// A missing version key, or a stored version lower than this one, clears all prefs. An
 		// equal or higher stored version keeps them.
 		if( !PlayerPrefs.HasKey( ProfileFormatVer ) ) {
-			bNeedsDIrtyCheck = false;	//Clear directly due to no entry yet
+			bNeedsDirtyCheck = false;	//Clear directly due to no entry yet
 		} else {
 			int profileFormatVer = PlayerPrefs.GetInt( ProfileFormatVer );
 			if( profileFormatVer < m_ProfileFormatVer ) {
-				bNeedsDIrtyCheck = false;	//Clear, since some new format is introduced
+				bNeedsDirtyCheck = false;	//Clear, since some new format is introduced
 			}
 		}
 		
-		if( !bNeedsDIrtyCheck ) {
+		if( !bNeedsDirtyCheck ) {
 			//It's dirty, just clear all and  update the format version.
 			PlayerPrefs.DeleteAll();
 			// Rewritten after the wipe so the next load does not clear again.
