@@ -25,7 +25,7 @@ public class ProfileMgr : NonBehaviourSingleton<ProfileMgr> {
 	public override void Init() {
 		if (Application.isPlaying) {
 			// Outside play mode the format version stays 0.
-			m_ProfileFormatVer = 1;
+			m_ProfileFormatVer = Constants.Save.PROFILE_FMT;
 		}
 		LoadData();
 	}

@@ -21,17 +21,17 @@ namespace OBDEZA
 
         public static SpawnData Create(Vector3 p)
         {
-            return new SpawnData() { pos = p, flags = 1 };
+            return new SpawnData() { pos = p, flags = P };
         }
 
         public static SpawnData Create(Quaternion r)
         {
-            return new SpawnData() { rot = r, flags = 2 };
+            return new SpawnData() { rot = r, flags = R };
         }
 
         public static SpawnData Create(Vector3 p, Quaternion r)
         {
-            return new SpawnData() { pos = p, rot = r, flags = 3 };
+            return new SpawnData() { pos = p, rot = r, flags = PR };
         }
 
         /// <summary>

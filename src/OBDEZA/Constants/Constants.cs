@@ -35,9 +35,6 @@ namespace OBDEZA.Constants {
 	}
 
 	public class Save {
-		/// <summary>
-		/// ProfileMgr assigns its format version as a literal 1 instead of reading this.
-		/// </summary>
 		public const int PROFILE_FMT = 1;	//The profile format version
 		/// <summary>
 		/// Same prefix as ProfileMgr.GenKey.
