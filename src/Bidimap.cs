@@ -134,11 +134,7 @@ public class Bidimap<K, V>
         
         public KeyValuePair<K, V> Current
         {
-            get
-            {
-                var kvp = m_E.Current;
-                return kvp;
-            }
+            get { return m_E.Current; }
         }
 
         Dictionary<K, V>.Enumerator m_E;

@@ -207,10 +207,7 @@ public class SkipList<T> : OBDEZA.IRecyclable
     }
 
     public bool Contains( T payload) {
-        _Node node = Find( payload);
-
-        bool rlt = (node != null);
-        return rlt;
+        return Find( payload) != null;
     }
 
     /// <summary>
@@ -244,18 +241,15 @@ public class SkipList<T> : OBDEZA.IRecyclable
     /// The enumerator asserts if the list changes during the loop.
     /// </summary>
     public Enumerator GetEnumerator() {
-        var rlt = new Enumerator( this);
-        return rlt;
+        return new Enumerator( this);
     }
 
     public static SkipList<T> Acquire() {
-        var rlt = Acquire( null, null);
-        return rlt;
+        return Acquire( null, null);
     }
 
     public static SkipList<T> Acquire( IComparer<T> comp) {
-        var rlt = Acquire( comp, null);
-        return rlt;
+        return Acquire( comp, null);
     }
 
     /// <summary>
@@ -359,8 +353,7 @@ public class SkipList<T> : OBDEZA.IRecyclable
             Dbg.Assert( m_CachedVer == m_Cont.m_Version, "SkipList.Enumerator: the container is changed during loop: {0}", m_Cont);
             m_CurNode = m_CurNode.nextArr[0];
 
-            bool rlt = (m_CurNode != null);
-            return rlt;
+            return m_CurNode != null;
         }
 
         public T Current { get { return m_CurNode.payload; } }

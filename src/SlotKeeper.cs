@@ -13,10 +13,7 @@ public class SlotKeeper
     /// </summary>
     public SubscribeSlot Add( string evtName, SubscribeSlot.CallbackFunc cb)
     {
-        var set = GlobalEventSet.Instance;
-
-        var rlt = Add( set, evtName, cb);
-        return rlt;
+        return Add( GlobalEventSet.Instance, evtName, cb);
     }
 
     public SubscribeSlot Add( EventSet set, string evtName, SubscribeSlot.CallbackFunc cb)

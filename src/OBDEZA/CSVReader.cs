@@ -119,8 +119,7 @@ namespace OBDEZA
                     Dbg.LogErr("Init:(file):failed to find: " + docPathName);
                     return false;
                 }
-                System.IO.FileStream file;
-                file = System.IO.File.OpenRead(docPathName);
+                System.IO.FileStream file = System.IO.File.OpenRead(docPathName);
 
                 m_sr = new StreamReader(file, Encoding.UTF8);
             }

@@ -183,9 +183,7 @@ public class ProfileMgr : NonBehaviourSingleton<ProfileMgr> {
 		byte[] bytes = Encoding.UTF8.GetBytes( jstr );
 		
 		// Encode the byte array to Base64 string
-		string encodedString = Misc.ToBase64(bytes);
-		
-		return encodedString;
+		return Misc.ToBase64(bytes);
 	}
 	
 	private SOUserProfile _Str2Prof( string es ) {

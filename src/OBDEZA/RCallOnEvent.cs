@@ -38,41 +38,41 @@ namespace OBDEZA
         void Awake() {
             // Awake runs before other objects may be ready, so targets set up in their own Start
             // may not exist yet.
-            if( ((uint)m_EventTiming & (uint)EventTiming.kAwake) > 0) {
+            if( (m_EventTiming & EventTiming.kAwake) > 0) {
                 FireMsg();
             }
         }
 
         void OnEnable() {
             // Fires again every time the component is re-enabled.
-            if( ((uint)m_EventTiming & (uint)EventTiming.kOnEnable) > 0) {
+            if( (m_EventTiming & EventTiming.kOnEnable) > 0) {
                 FireMsg();
             }
         }
 
         // Use this for initialization
         void Start () {
-            if( ((uint)m_EventTiming & (uint)EventTiming.kStart) > 0) {
+            if( (m_EventTiming & EventTiming.kStart) > 0) {
                 FireMsg();
             }
         }
 
         // FixedUpdate is called once per fixed-timed frame
         void FixedUpdate () {
-            if( ((uint)m_EventTiming & (uint)EventTiming.kFixedUpdate) > 0) {
+            if( (m_EventTiming & EventTiming.kFixedUpdate) > 0) {
                 FireMsg();
             }
         }
 
         // Update is called once per frame
         void Update () {
-            if( ((uint)m_EventTiming & (uint)EventTiming.kUpdate) > 0) {
+            if( (m_EventTiming & EventTiming.kUpdate) > 0) {
                 FireMsg();
             }
         }
 
         void LateUpdate() {
-            if( ((uint)m_EventTiming & (uint)EventTiming.kLateUpdate) > 0) {
+            if( (m_EventTiming & EventTiming.kLateUpdate) > 0) {
                 FireMsg();
             }
         }

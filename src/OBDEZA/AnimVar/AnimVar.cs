@@ -104,9 +104,7 @@ namespace OBDEZA.AnimVar
                     m_innerDuration +
                     (m_eState == EState.Running ? (Time.time - m_prevStartTime) : 0.0f);
 
-                float perc = Mathf.InverseLerp(0.0f, m_duration, elapsed);
-
-                return perc;
+                return Mathf.InverseLerp(0.0f, m_duration, elapsed);
             }
         }
 

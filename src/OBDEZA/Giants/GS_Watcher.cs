@@ -19,7 +19,7 @@ namespace OBDEZA.Giants
             if ( objs == null || objs.Length == 0 )
             {
                 Dbg.Log("instantiate GlobalScript object");
-                var go = (GameObject)Object.Instantiate(m_PfGS);
+                var go = Object.Instantiate(m_PfGS);
                 // Drops the "(Clone)" suffix so lookups by name still work.
                 go.name = m_PfGS.name;
             }

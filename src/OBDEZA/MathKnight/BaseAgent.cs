@@ -456,8 +456,7 @@ namespace OBDEZA.MathKnight
                 return Vector3.zero;
             }
 
-            normDir = normDir.normalized;
-            return normDir;
+            return normDir.normalized;
         }
 
         private Vector3 _GetTargetDir2D(Vector3 pos)
@@ -479,8 +478,7 @@ namespace OBDEZA.MathKnight
         private float _GetVector2DLen(Vector3 v)
         {
             v.y = 0;
-            var len = v.magnitude;
-            return len;
+            return v.magnitude;
         }
 
         private bool _ReachDest()

@@ -131,8 +131,7 @@ namespace OBDEZA.MathKnight
         private float _GetCurVertAngle()
         {
             Vector3 dir = _tr.position - _orbitAnchor.position;
-            float ang = V3Ext.AngleWithPlaneProject(dir, Vector3.up);
-            return ang;
+            return V3Ext.AngleWithPlaneProject(dir, Vector3.up);
         }
 
     }

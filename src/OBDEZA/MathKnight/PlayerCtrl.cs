@@ -654,9 +654,7 @@ namespace OBDEZA.MathKnight
 
 			var rotRes = deltaRot * bd3;
 
-			var res2 = V3Ext.ToDir2D(rotRes);
-
-			return res2;
+			return V3Ext.ToDir2D(rotRes);
 		}
 
 		/**************************  inner types ***********************************/
