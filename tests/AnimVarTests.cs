@@ -26,7 +26,6 @@ public class AnimVarTests : EngineTest
 
     static AnimationCurve Double() { return new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 2f)); }
 
-    // J16
     [Fact]
     public void ScriptSlidesWithTheValueUntilItEnds()
     {

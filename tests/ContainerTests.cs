@@ -37,7 +37,6 @@ public class ContainerTests : EngineTest
         return tags;
     }
 
-    // J14
     [Fact]
     public void ScriptKeepsScoresSortedInAPooledSkipList()
     {

@@ -15,7 +15,6 @@ public class CsvTests : EngineTest
         return reader;
     }
 
-    // J15
     [Fact]
     public void TestCsvLogsTheRecordsOfASemicolonFile()
     {

@@ -33,7 +33,6 @@ public class EnemyTests : EngineTest
 
     static int Alive() { return GameObject.FindGameObjectsWithTag("Enemy").Length; }
 
-    // J8
     [Fact]
     public void MobMovesIsStunnedWhenHitAndExplodesOnDeath()
     {
@@ -99,7 +98,6 @@ public class EnemyTests : EngineTest
         Assert.Equal(before, nav.destination);
     }
 
-    // J9
     [Fact]
     public void SpawnerKeepsTheAliveCountAtItsCappedTarget()
     {
@@ -161,7 +159,6 @@ public class EnemyTests : EngineTest
         Assert.Equal(1, Alive());
     }
 
-    // J10
     [Fact]
     public void PoolsSpawnDespawnAndReuse()
     {

@@ -38,7 +38,6 @@ public class EventTests : EngineTest
         return set.SubscribeEvent("EvtPause", e => { log.Add(name); return res; }, priority);
     }
 
-    // J12
     [Fact]
     public void ScriptHearsGlobalEventsUntilItIsDestroyed()
     {
@@ -150,7 +149,6 @@ public class EventTests : EngineTest
         }
     }
 
-    // J13
     [Fact]
     public void ScriptRunsJobsEachFrameAndWaitsForFrames()
     {

@@ -36,7 +36,6 @@ public class MaterialTests : EngineTest
         return rder;
     }
 
-    // J21
     [Fact]
     public void ScriptSwitchesTheFirstMaterialAndBack()
     {

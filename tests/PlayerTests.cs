@@ -42,7 +42,6 @@ public class PlayerTests : EngineTest
         return wall.AddComponent<BoxCollider>();
     }
 
-    // J5
     [Fact]
     public void InputBecomesCommandsThroughTheTree()
     {
@@ -128,7 +127,6 @@ public class PlayerTests : EngineTest
         Assert.True(m_rb.velocity.z > 0f);
     }
 
-    // J6
     [Fact]
     public void AttackHurtsTheEnemyAndItsWeaponKillsThePlayer()
     {
@@ -228,7 +226,6 @@ public class PlayerTests : EngineTest
         Assert.Equal(EPlayerState.Dead, m_player.curState);
     }
 
-    // J7
     [Fact]
     public void LootSpinsShrinksAndFeedsCalc()
     {

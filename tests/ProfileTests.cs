@@ -29,7 +29,6 @@ public class ProfileTests : EngineTest, IDisposable
         return Encoding.UTF8.GetString(Convert.FromBase64String(PlayerPrefs.GetString(ProfileMgr.GenKey(idx))));
     }
 
-    // J11
     [Fact]
     public void MainCtrlKeepsThreeSlotsAndEnablingOneIsStored()
     {

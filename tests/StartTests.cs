@@ -22,7 +22,6 @@ public class StartTests : EngineTest
         return 0f;
     }
 
-    // J1
     [Fact]
     public void GlobalScriptIsMadeOnceAndLivesUntilQuit()
     {
@@ -52,7 +51,6 @@ public class StartTests : EngineTest
         Assert.True(MainCtrl.Instance == null);
     }
 
-    // J2
     [Fact]
     public void TitleFadesInThenLoadsTheLevelBehindAFade()
     {
@@ -146,7 +144,6 @@ public class StartTests : EngineTest
         Assert.Equal(2, GameObject.FindGameObjectsWithTag("Finish").Length);
     }
 
-    // J3
     [Fact]
     public void FaderMovesTheOverlayOnUnscaledTime()
     {
@@ -174,7 +171,6 @@ public class StartTests : EngineTest
         Assert.Equal(1f, Overlay());
     }
 
-    // J4
     [Fact]
     public void CamCtrlFindsCamerasByTagAfterEachLoad()
     {
