@@ -36,6 +36,7 @@ public class EnemyTests : EngineTest
     [Fact]
     public void MobMovesIsStunnedWhenHitAndExplodesOnDeath()
     {
+        Random.InitState(1);
         LoadLevel();
         BaseAgent gone = null;
         GlobalEventSet.Instance.SubscribeEvent("EvtDespawnEnemy", e => { gone = ((EvtDespawnEnemy)e).agent; return SubscribeSlot.RES.KILLME; });
